@@ -80,7 +80,7 @@ namespace ThunderboltUpdaterCmd
             }
             else
             {
-                Console.WriteLine(FwUpdaterCore.Properties.Resources.UtilityForHpSystemUsesOnly);
+                Console.WriteLine(FwUpdaterCore.Properties.Resource.UtilityForHpSystemUsesOnly);
             }
             // Exit code 1 covers both an unsupported system and arguments that GetComand rejected.
             return 1; // utility closed with error.

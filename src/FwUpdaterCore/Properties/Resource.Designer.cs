@@ -331,6 +331,15 @@ namespace FwUpdaterCore.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to This utility is for use on HP systems only..
+        /// </summary>
+        public static string UtilityForHpSystemUsesOnly {
+            get {
+                return ResourceManager.GetString("UtilityForHpSystemUsesOnly", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Flashing is completed, a reboot is need to refresh.
         /// </summary>
         public static string WarningFlashingCompleted {
