@@ -64,7 +64,7 @@ namespace ThunderboltUpdaterCmd
         {
             get { return Properties.Settings.Default.IsCustomerReleased; }
         }
-    } // class HostCmdlineAppSetting
+    } // class HostCmdlineAppSettings
 
     class HostCmdlineMainProgram
     {
